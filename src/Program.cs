@@ -84,6 +84,14 @@ static class Program
         catch (Exception ex) { L("[UITEST] 异常: " + ex); return 3; }
     }
 
+    // 随包 Python，没有就用固定路径（DryRun 与 MainForm 的注入器共用）
+    internal static string Python(string root)
+    {
+        var py    = Path.Combine(root, "tools", "python", "python.exe");
+        if (!File.Exists(py)) py = @"C:\Users\Dev\.workbuddy\binaries\python\envs\default\Scripts\python.exe";
+        return py;
+    }
+
     // -------- 构建自检：只看资源，不启动进程，日志写到 launcher.log --------
     static int DryRun()
     {
@@ -95,8 +103,7 @@ static class Program
         L("root = " + root);
         var start = Path.Combine(root, "START.cmd");
         var inj   = Path.Combine(root, "tools", "AnantaInjector", "unified_loader.py");
-        var py    = Path.Combine(root, "tools", "python", "python.exe");
-        if (!File.Exists(py)) py = @"C:\Users\Dev\.workbuddy\binaries\python\envs\default\Scripts\python.exe";
+        var py    = Python(root);
         var cfg   = Path.Combine(root, "config", "private-server.json");
         L("START.cmd = " + start + "  exists=" + File.Exists(start));
         L("injector  = " + inj   + "  exists=" + File.Exists(inj));
