@@ -30,10 +30,10 @@ static class Program
     // 能抓出「构建/运行时异常」(比如控件重叠导致的抛错) 混入日志。
     static int UiTest(string[] args)
     {
-        void Snap(Form bn, string path)
+        void Snap(Form form, string path)
         {
-            var bmp = new Bitmap(bn.ClientSize.Width, bn.ClientSize.Height);
-            try { bn.DrawToBitmap(bmp, new Rectangle(0,0,bmp.Width,bmp.Height)); bmp.Save(path, System.Drawing.Imaging.ImageFormat.Png); }
+            var bmp = new Bitmap(form.ClientSize.Width, form.ClientSize.Height);
+            try { form.DrawToBitmap(bmp, new Rectangle(0,0,bmp.Width,bmp.Height)); bmp.Save(path, System.Drawing.Imaging.ImageFormat.Png); }
             finally { bmp.Dispose(); }
         }
         bool stopTest = false;
